@@ -78,7 +78,7 @@ public partial class notifywechat : System.Web.UI.Page
             order_sn = trade_no,
             pay_type = "1",
             payment_time =DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
-            status = "2 "
+            status = "2"
             
         };
         CommonApi.OrderInfoSet(order);

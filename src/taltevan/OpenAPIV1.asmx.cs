@@ -1029,7 +1029,7 @@ namespace taltevan
             try
             {
                 HttpWebRequest request;
-                request = (HttpWebRequest)WebRequest.Create("https://api.weixin.qq.com/sns/jscode2session?appid=YOUR_APPID&secret=YOUR_APP_SECRET&js_code=" + json_code + "&grant_type=authorization_code");
+                request = (HttpWebRequest)WebRequest.Create(System.Configuration.ConfigurationManager.AppSettings["wechat_api"] + "/sns/jscode2session?appid=YOUR_APPID&secret=YOUR_APP_SECRET&js_code=" + json_code + "&grant_type=authorization_code");
                 request.Method = "GET";
                 request.ContentType = "text/html;charset=utf-8"; //内容类型
                 Stream outStream = ((HttpWebResponse)request.GetResponse()).GetResponseStream();
@@ -1037,6 +1037,11 @@ namespace taltevan
                 string str = reader.ReadToEnd();
                 reader.Close();
                 outStream.Close();
+                JObject session = JObject.Parse(str);
+                if (session["openid"] != null)
+                {
+                    CFTool.CacheManager.Insert(session["openid"].ToString(), session["session_key"].ToString(), 2 * 3600);
+                }
 
                 string patternStr = "\"session_key\":\"[^\"]*\",";
                 string aaaa = System.Text.RegularExpressions.Regex.Replace(str, patternStr, "");

@@ -1,8 +1,7 @@
 using System.Web;
-using taltevan.Common;
 using Newtonsoft.Json;
 
-namespace taltevan.Common {
+namespace CFBLL.Page {
 	/// <summary>
 	/// 订单明细表
 	/// </summary>
@@ -144,5 +143,9 @@ namespace taltevan.Common {
 		/// 确认收货时间
 		/// </summary>
 		public string receive_time { get; set; }
+		/// <summary>
+		/// 订单名称
+		/// </summary>
+		public string name { get; set; }
 	}
 }

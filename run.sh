@@ -27,8 +27,8 @@ stop() {
 }
 trap stop EXIT
 trap 'exit 130' INT TERM
-python3 stubs/wechat.py & pids+=($!)
-python3 stubs/kuaidi100.py & pids+=($!)
+python3 stubs/wechat.py 2> .run/wechat.log & pids+=($!)
+python3 stubs/kuaidi100.py 2> .run/kuaidi100.log & pids+=($!)
 fastcgi-mono-server4 /applications=/:"$PWD/src" /socket=tcp:127.0.0.1:9000 > .run/fastcgi.log 2>&1 & pids+=($!)
 nginx -p "$PWD" -c nginx.conf -e .run/nginx-error.log & pids+=($!)
 

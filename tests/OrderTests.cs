@@ -5,7 +5,7 @@ using Xunit;
 //订单的保存、列表和状态
 public class OrderTests
 {
-    static JArray List(string userid, string status, string key)
+    internal static JArray List(string userid, string status, string key)
     {
         return Site.Data("OrderInfoList", "userid", userid, "status", status, "pagecurr", "1", "key", key);
     }

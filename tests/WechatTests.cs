@@ -17,7 +17,7 @@ public class WechatTests
 
     static JToken Only(string userid)
     {
-        return Site.Data("OrderInfoList", "userid", userid, "status", "", "pagecurr", "1", "key", "").Single();
+        return OrderTests.List(userid, "", "").Single();
     }
 
     [Fact]

@@ -45,7 +45,7 @@ public partial class notifywechat : System.Web.UI.Page
         {
             string logmsg2 = string.Format("Order微信Server-{0}-" + DateTime.Now.ToString(), ex.Message);
             CFTool.Logging.WriteLog(logmsg2);
-
+            returnXml = "<xml><return_code><![CDATA[FAIL]]></return_code><return_msg><![CDATA[ERROR]]></return_msg></xml>";
         }
 
         HttpContext.Current.Response.Write(returnXml);

@@ -49,8 +49,9 @@ public class WechatTests
     }
 
     [Fact]
-    public void NoticeWithAWrongSignChangesNothing()
+    public void WrongOrUnreadableNoticesChangeNothing()
     {
+        Assert.Contains("<return_code><![CDATA[FAIL]]></return_code>", new WebClient().UploadString(Site.Url + "/notifywechat.aspx", ""));
         string reply = new WebClient().UploadString(Site.Url + "/notifywechat.aspx", "<xml><return_code>SUCCESS</return_code>"
             + "<result_code>SUCCESS</result_code><out_trade_no>SN-E5</out_trade_no><sign>WRONG</sign></xml>");
         Assert.Contains("<return_code><![CDATA[SUCCESS]]></return_code>", reply);

@@ -608,6 +608,8 @@ namespace taltevan
                 return;
             }
             CFTool.Logging.WriteLog(string.Format("OrderInfoSet-{0}-{1}-{2}-{3}-{4}", userid, openid, option, orderentity, items));
+            try
+            {
             var orderinfo = (CFBLL.Page.OrderMain)Newtonsoft.Json.JsonConvert.DeserializeObject(orderentity, typeof(CFBLL.Page.OrderMain));
             if (string.IsNullOrEmpty(orderinfo.order_sn))
             {
@@ -622,8 +624,6 @@ namespace taltevan
                 if (orderitems.Count > 0)
                     orderinfo.name = orderitems[0].spuname + "*" + orderitems[0].spuquantity;
             }
-            try
-            {
 
                 int isallpay = CFBLL.Page.CommonApi.OrderInfoSet(userid, option, orderinfo, orderitems);
                 string wechatpaydata = "";
@@ -1032,11 +1032,12 @@ namespace taltevan
                 request = (HttpWebRequest)WebRequest.Create(System.Configuration.ConfigurationManager.AppSettings["wechat_api"] + "/sns/jscode2session?appid=YOUR_APPID&secret=YOUR_APP_SECRET&js_code=" + json_code + "&grant_type=authorization_code");
                 request.Method = "GET";
                 request.ContentType = "text/html;charset=utf-8"; //内容类型
-                Stream outStream = ((HttpWebResponse)request.GetResponse()).GetResponseStream();
-                StreamReader reader = new StreamReader(outStream, System.Text.Encoding.UTF8);
-                string str = reader.ReadToEnd();
-                reader.Close();
-                outStream.Close();
+                string str;
+                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+                using (StreamReader reader = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8))
+                {
+                    str = reader.ReadToEnd();
+                }
                 JObject session = JObject.Parse(str);
                 if (session["openid"] != null)
                 {
@@ -1106,9 +1107,11 @@ namespace taltevan
             }
             String context;
             HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(new Uri(url));//链接 
-            HttpWebResponse httpWebReponse = (HttpWebResponse)httpWebRequest.GetResponse();//响应   
-            System.IO.StreamReader srealder = new System.IO.StreamReader(httpWebReponse.GetResponseStream(), Encoding.UTF8);
-            context = srealder.ReadToEnd();
+            using (HttpWebResponse httpWebReponse = (HttpWebResponse)httpWebRequest.GetResponse())//响应   
+            using (System.IO.StreamReader srealder = new System.IO.StreamReader(httpWebReponse.GetResponseStream(), Encoding.UTF8))
+            {
+                context = srealder.ReadToEnd();
+            }
 
             return context;
         }

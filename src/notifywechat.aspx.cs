@@ -22,7 +22,7 @@ public partial class notifywechat : System.Web.UI.Page
         var returnXml = "<xml><return_code><![CDATA[SUCCESS]]></return_code><return_msg><![CDATA[OK]]></return_msg></xml>";
         try
         {
-            WxPayData notifyData = new ResultNotify(this).ProcessNotify2();
+            WxPayData notifyData = new ResultNotify(this).ProcessNotify();
 
             CFTool.Logging.WriteLog("OrderServerWechat-Result-" + notifyData.ToJson());
             CFTool.Logging.WriteLog("OrderServerWechat-Result-" + notifyData.ToString());

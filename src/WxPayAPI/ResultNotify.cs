@@ -13,7 +13,7 @@ namespace WxPayAPI
             this.page = page;
         }
 
-        public WxPayData ProcessNotify2()
+        public WxPayData ProcessNotify()
         {
             var data = new WxPayData();
             using (var reader = new StreamReader(page.Request.InputStream))

@@ -366,9 +366,9 @@ namespace taltevan
                 string postvalue = "";
                 string type = "express";
                 string key = System.Configuration.ConfigurationManager.AppSettings["pagekey"];
-                string cachene = CFTool.CacheManager.Get(key + type + express + expressnum)?.ToString() ?? "";
+                string cachestr = CFTool.CacheManager.Get(key + type + express + expressnum)?.ToString() ?? "";
 
-                if (string.IsNullOrEmpty(cachene))
+                if (string.IsNullOrEmpty(cachestr))
                 {
                     CFTool.Request.QueryTrackParam queryParm2 = new CFTool.Request.QueryTrackParam()
                     {
@@ -392,7 +392,7 @@ namespace taltevan
                 }
                 else
                 {
-                    returnstr = cachene;
+                    returnstr = cachestr;
                 }
                 CFTool.Logging.WriteLog(returnstr);
 
@@ -1001,7 +1001,7 @@ namespace taltevan
 
                 var objnew = new
                 {
-                    state = iscan.ToString() ?? ""
+                    state = iscan.ToString()
                 };
 
                 Context.Response.Write(JsonHelper.ToJson(objnew));
@@ -1045,9 +1045,9 @@ namespace taltevan
                 }
 
                 string patternStr = "\"session_key\":\"[^\"]*\",";
-                string aaaa = System.Text.RegularExpressions.Regex.Replace(str, patternStr, "");
-                CFTool.Logging.WriteLog(string.Format("GetCode-{0}", aaaa));
-                Context.Response.Write(aaaa);
+                string outjson = System.Text.RegularExpressions.Regex.Replace(str, patternStr, "");
+                CFTool.Logging.WriteLog(string.Format("GetCode-{0}", outjson));
+                Context.Response.Write(outjson);
             }
             catch (Exception ex)
             {

@@ -610,20 +610,20 @@ namespace taltevan
             CFTool.Logging.WriteLog(string.Format("OrderInfoSet-{0}-{1}-{2}-{3}-{4}", userid, openid, option, orderentity, items));
             try
             {
-            var orderinfo = (CFBLL.Page.OrderMain)Newtonsoft.Json.JsonConvert.DeserializeObject(orderentity, typeof(CFBLL.Page.OrderMain));
-            if (string.IsNullOrEmpty(orderinfo.order_sn))
-            {
-                string idstr = userid + DateTime.Now.ToFileTimeUtc().ToString();
-                orderinfo.delivery_sn = idstr;
-                orderinfo.order_sn = idstr;
-            }
-            CFTool.Logging.WriteLog(string.Format("OrderInfoSet-{0}", orderinfo.order_sn));
-            var orderitems = (List<CFBLL.Page.OrderItem>)Newtonsoft.Json.JsonConvert.DeserializeObject(items, typeof(List<CFBLL.Page.OrderItem>));
-            if (string.IsNullOrEmpty(orderinfo.name))
-            {
-                if (orderitems.Count > 0)
-                    orderinfo.name = orderitems[0].spuname + "*" + orderitems[0].spuquantity;
-            }
+                var orderinfo = (CFBLL.Page.OrderMain)Newtonsoft.Json.JsonConvert.DeserializeObject(orderentity, typeof(CFBLL.Page.OrderMain));
+                if (string.IsNullOrEmpty(orderinfo.order_sn))
+                {
+                    string idstr = userid + DateTime.Now.ToFileTimeUtc().ToString();
+                    orderinfo.delivery_sn = idstr;
+                    orderinfo.order_sn = idstr;
+                }
+                CFTool.Logging.WriteLog(string.Format("OrderInfoSet-{0}", orderinfo.order_sn));
+                var orderitems = (List<CFBLL.Page.OrderItem>)Newtonsoft.Json.JsonConvert.DeserializeObject(items, typeof(List<CFBLL.Page.OrderItem>));
+                if (string.IsNullOrEmpty(orderinfo.name))
+                {
+                    if (orderitems.Count > 0)
+                        orderinfo.name = orderitems[0].spuname + "*" + orderitems[0].spuquantity;
+                }
 
                 int isallpay = CFBLL.Page.CommonApi.OrderInfoSet(userid, option, orderinfo, orderitems);
                 string wechatpaydata = "";
